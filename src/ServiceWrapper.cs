@@ -1,0 +1,25 @@
+namespace KactusDiscovery
+{
+    using System.ServiceModel;
+
+    /// <summary>
+    /// Opens a session channel of contract T to the gateway service at
+    /// net.tcp://valueA:valueB/ServicePath, where valueA is the server's IP and valueB its port.
+    /// </summary>
+    public class ServiceWrapper<T>
+    {
+        /// <summary>
+        /// Path under which the application server hosts the gateway service.
+        /// </summary>
+        public const string ServicePath = "KNmRdegaWCF";
+
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + ServicePath));
+            Channel = factory.CreateChannel();
+        }
+
+        public T Channel { get; private set; }
+    }
+}
