@@ -8,8 +8,10 @@ namespace GatewayServer
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using System.Reflection;
     using System.Runtime.Serialization;
     using System.ServiceModel;
+    using System.ServiceModel.Channels;
     using System.ServiceModel.Description;
     using System.Threading;
     using System.Xml;
@@ -160,6 +162,18 @@ namespace GatewayServer
         }
     }
 
+    /// <summary>
+    /// Mono's net.tcp listener keeps its accepted channels in a list and, when a connection comes
+    /// in, reads the remote address of each; a channel whose socket is closing throws there, and the
+    /// new connection is dropped unanswered. The list serves nothing else, so it is kept empty.
+    /// </summary>
+    public class NoAcceptedChannels : SynchronizedCollection<IDuplexSessionChannel>
+    {
+        protected override void InsertItem(int index, IDuplexSessionChannel item)
+        {
+        }
+    }
+
     public static class Program
     {
         public static void Main(string[] args)
@@ -173,6 +187,9 @@ namespace GatewayServer
                 operation.Behaviors.Add(new ArrayKnownSerializer(operation));
             }
             host.Open();
+            object listener = host.ChannelDispatchers[0].Listener;
+            listener = listener.GetType().GetField("inner_listener", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(listener);
+            listener.GetType().GetField("accepted_channels", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(listener, new NoAcceptedChannels());
             Console.WriteLine("listening on " + address);
             Thread.Sleep(Timeout.Infinite);
         }
