@@ -44,8 +44,8 @@ namespace KNmRdegaBD
             object obj;
             try
             {
-                // A communication or timeout failure is retried once on a fresh, logged-in
-                // channel; the retry is outside the try, so a second failure escapes unconverted.
+                // A communication or timeout failure rebuilds the channel and logs in again, but the
+                // delta is not sent again, since the server may have applied it already.
                 obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (obj == null)
                 {
@@ -62,22 +62,12 @@ namespace KNmRdegaBD
             catch (System.ServiceModel.CommunicationException ex)
             {
                 InicializaServer();
-                obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj == null)
-                {
-                    return (DBNull.Value);
-                }
-                return (obj);
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj == null)
-                {
-                    return (DBNull.Value);
-                }
-                return (obj);
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -321,7 +311,11 @@ namespace KNmRdegaBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // A new channel replaces the old one without closing it.
+            // The old channel is aborted, since Close on a faulted or unreachable one throws.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<KNmRdegaBD.ServiceReference.IGatewayService>(valueA, valueB).Channel;
         }
 
@@ -557,27 +551,15 @@ namespace KNmRdegaBD
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                // SQL execution is retried once after reconnecting and logging in again, so a
-                // statement that reached the server before the failure may run twice.
+                // The channel is rebuilt and the login repeated, but the statement is not sent
+                // again, since it may have run on the server before the failure.
                 InicializaServer();
-
-                object[] vstrDataIN = (object[])pDataIN;
-                object[] vstrDataOUT;
-                int vstrErr;
-                vstrErr = com.EjecutarSQL(vstrDataIN, out vstrDataOUT, out pStError);
-                pDataOUT = vstrDataOUT;
-                return vstrErr;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
-
-                object[] vstrDataIN = (object[])pDataIN;
-                object[] vstrDataOUT;
-                int vstrErr;
-                vstrErr = com.EjecutarSQL(vstrDataIN, out vstrDataOUT, out pStError);
-                pDataOUT = vstrDataOUT;
-                return vstrErr;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

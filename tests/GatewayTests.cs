@@ -165,15 +165,21 @@ public class GatewayTests : IClassFixture<GatewayFixture>
     }
 
     [Fact]
-    public void LostConnectionRetriesEjecutarSQLButNotGeneric()
+    public void LostConnectionReconnectsWithoutResendingEjecutarSQLOrApplyUpdates()
     {
         using var sql = Connect("luis");
+        using var apply = Connect();
         var generic = Connect();
         gateway.Stop();
         gateway.Start();
+        var ex = Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "SELECT 1" }, out _, out _));
+        Assert.EndsWith("por favor ingrese nuevamente", ex.Message);
         Assert.Equal(0, sql.EjecutarSQL(new object[] { "SELECT 1" }, out object dataOut, out _));
         Assert.Equal("luis", ((object[])dataOut)[1]);
-        var ex = Assert.Throws<COMException>(() => generic.Generic(new object[] { "a" }, out _));
+        object owner = "", parameters = "";
+        Assert.Throws<COMException>(() => apply.AS_ApplyUpdates("EMP", new object[] { "ana" }, 0, out _, ref owner));
+        Assert.Empty((object[])apply.AS_GetRecords("EMP", -1, out _, 0, null, ref parameters, ref owner));
+        ex = Assert.Throws<COMException>(() => generic.Generic(new object[] { "a" }, out _));
         Assert.EndsWith("por favor ingrese nuevamente", ex.Message);
     }
 
