@@ -9,7 +9,7 @@ namespace KNmRdegaBD
         /// <summary>
         /// Must be called first; it creates the channel that every other member uses.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string ip, string port);
 
         #region VISUALES Agregadas
 

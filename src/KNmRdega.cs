@@ -37,8 +37,8 @@ namespace KNmRdegaBD
         /// Kept so InicializaServer can rebuild the channel without the client passing the values
         /// again.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_ip;
+        private string g_port;
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             object obj;
@@ -296,7 +296,7 @@ namespace KNmRdegaBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_ip, g_port);
             // ProgramLogin returns 0 on a communication or timeout failure, so a reconnect whose
             // login fails that way is not raised here, and the retried call meets the failure
             // instead.
@@ -307,16 +307,16 @@ namespace KNmRdegaBD
         }
 
         // Esta es la función definida desde el cliente para asignarle el IP del Servidor y el Puerto de conexión para consumir el servicio WCF
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string ip, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_ip = ip;
+            g_port = port;
             // The old channel is aborted, since Close on a faulted or unreachable one throws.
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<KNmRdegaBD.ServiceReference.IGatewayService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<KNmRdegaBD.ServiceReference.IGatewayService>(ip, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

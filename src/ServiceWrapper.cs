@@ -4,7 +4,7 @@ namespace KactusDiscovery
 
     /// <summary>
     /// Opens a session channel of contract T to the gateway service at
-    /// net.tcp://valueA:valueB/ServicePath, where valueA is the server's IP and valueB its port.
+    /// net.tcp://ip:port/ServicePath.
     /// </summary>
     public class ServiceWrapper<T>
     {
@@ -13,10 +13,10 @@ namespace KactusDiscovery
         /// </summary>
         public const string ServicePath = "KNmRdegaWCF";
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string ip, string port)
         {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + ServicePath));
+                new EndpointAddress("net.tcp://" + ip + ":" + port + "/" + ServicePath));
             Channel = factory.CreateChannel();
         }
 
