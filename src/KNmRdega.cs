@@ -41,12 +41,11 @@ namespace KNmRdegaBD
         private string g_port;
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object obj;
             try
             {
                 // A communication or timeout failure rebuilds the channel and logs in again, but the
                 // delta is not sent again, since the server may have applied it already.
-                obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (obj == null)
                 {
                     // A null reply is handed to COM as DBNull, so the client gets a database null
@@ -372,7 +371,7 @@ namespace KNmRdegaBD
         {
             object[] vstrDataIN;
             // DBNull is sent as a one-element array holding an empty string.
-            if (pDataIN is (System.DBNull))
+            if (pDataIN is System.DBNull)
             {
                 vstrDataIN = new object[1];
                 vstrDataIN[0] = "";
@@ -487,9 +486,7 @@ namespace KNmRdegaBD
             try
             {
                 object[] vstrDataIN = (object[])pDataIN;
-                int vstrDataOUT;
-                vstrDataOUT = com.GenerarRMT(vstrDataIN);
-                return vstrDataOUT;
+                return com.GenerarRMT(vstrDataIN);
             }
             catch (FaultException ex)
             {
@@ -540,8 +537,7 @@ namespace KNmRdegaBD
             {
                 object[] vstrDataIN = (object[])pDataIN;
                 object[] vstrDataOUT;
-                int vstrErr;
-                vstrErr = com.EjecutarSQL(vstrDataIN, out vstrDataOUT, out pStError);
+                int vstrErr = com.EjecutarSQL(vstrDataIN, out vstrDataOUT, out pStError);
                 pDataOUT = vstrDataOUT;
                 return vstrErr;
             }
